@@ -629,9 +629,8 @@ namespace Syrevel
         }
 
         /// <summary>
-        /// Measures the header text and then each cell's text, because the loop measures the
-        /// previous value and then reads the next cell. Example: widest text 62 gives width 70;
-        /// anything narrower than 10 gives width 10.
+        /// Measures the header text and then each cell's text, the last row's included. Example:
+        /// widest text 62 gives width 70; anything narrower than 10 gives width 10.
         /// </summary>
         public void UpdateAutoColumnWidth(int nColumnIndex)
         {
@@ -645,7 +644,7 @@ namespace Syrevel
 
             string sColumnHeaderText = Columns[nColumnIndex].Header;
 
-            for (int nRow = 0; nRow < Rows.Count; nRow++)
+            for (int nRow = 0; nRow <= Rows.Count; nRow++)
             {
                 if (sColumnHeaderText == null)
                 {
@@ -666,7 +665,10 @@ namespace Syrevel
                     fMaxTextLength = fTextWidth;
                 }
 
-                sColumnHeaderText = GetCell(nRow, nColumnIndex).Text;
+                if (nRow < Rows.Count)
+                {
+                    sColumnHeaderText = GetCell(nRow, nColumnIndex).Text;
+                }
             }
 
             if (fMaxTextLength >= 10)
@@ -853,10 +855,8 @@ namespace Syrevel
                     nOrigRow--;
                 }
             }
-            // Reindexing starts at the old current row rather than at the removed row, so rows
-            // between the removed index and the current row keep their old Index until some later
-            // full reindex.
-            UpdateCellIndex(nOrigRow, 0);
+            // Rows from the removed index down move up by one.
+            UpdateCellIndex(nRowIndex, 0);
             UpdateBackgournd();
 
             if (IsAutoRowHeader)
@@ -1034,7 +1034,11 @@ namespace Syrevel
             column.Header = "列";
             InitColumnHeader(column);
 
-            ColumnHeaderGrid.Children.Add(column.HeaderLabel);
+            if (!column.IsAdded)
+            {
+                ColumnHeaderGrid.Children.Add(column.RootCanvas);
+                column.IsAdded = true;
+            }
 
             UpdateCellIndex(0, nColumnIndex);
             UpdateCellWidth(nColumnIndex);
@@ -1378,7 +1382,7 @@ namespace Syrevel
                 String sText = CurrentCell.Text;
                 // Numeric cells show thousands separators, so commas are stripped to let the user
                 // edit the plain digits.
-                if (CurrentCell.Type == CellType.Numeric)
+                if (CurrentCell.Type == SyrevelGridCellType.Numeric)
                 {
                     sText = sText.Replace(",", "");
                 }
@@ -1422,7 +1426,7 @@ namespace Syrevel
             if (fUpdate)
             {
                 String sText = CellEditTextBox.Text;
-                if (EditCell.Type == CellType.Numeric)
+                if (EditCell.Type == SyrevelGridCellType.Numeric)
                 {
                     sText = sText.Replace(",", "");
                     int nValue;
@@ -1430,10 +1434,9 @@ namespace Syrevel
                     // with decimals, is stored as typed with its commas removed.
                     if (int.TryParse(sText, out nValue))
                     {
-                        // The "#,#" format groups thousands. Example: "1234567" becomes
-                        // "1,234,567". A value of zero formats as an empty string with this
-                        // pattern.
-                        sText = nValue.ToString("#,#");
+                        // The "#,0" format groups thousands. Example: "1234567" becomes
+                        // "1,234,567", and zero stays "0".
+                        sText = nValue.ToString("#,0");
                     }
                 }
 

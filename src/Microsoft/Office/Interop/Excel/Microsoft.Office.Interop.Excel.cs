@@ -51,21 +51,9 @@ namespace Microsoft.Office.Interop.Excel
         //
         // Summary:
         //     Returns a Range object that represents a cell or a range of cells.
-        //
-        // Parameters:
-        //   Cell1:
-        //     Index 1, which can be one of the following: Cell name in A1-style notation,
-        //     a vertical range of cells, a horizontal range of cells, a 3D range, or optionally
-        //     the range operator (a colon).
-        //
-        //   Cell2:
-        //     Index 2, the cell referred to by Cell1 when using a single index.
-        [IndexerName("Range")]
-        Range this[[In, MarshalAs(UnmanagedType.Struct)] object Cell1, [In, Optional, MarshalAs(UnmanagedType.Struct)] object Cell2]
+        //     Range's indexer takes the cells: Range["A1"], Range["A1", "C5"] or two Ranges.
+        Range Range
         {
-            // Both indices are marshaled as VARIANTs, so a string address such as "A1" or a Range
-            // object may be passed. IndexerName keeps the member named Range for callers that bind
-            // by name.
             [DispId(197)]
             [return: MarshalAs(UnmanagedType.Interface)]
             get;

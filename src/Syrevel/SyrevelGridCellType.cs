@@ -1,0 +1,11 @@
+namespace Syrevel
+{
+    /// <summary>
+    /// Numeric cells show thousands separators and are sorted by number.
+    /// </summary>
+    public enum SyrevelGridCellType
+    {
+        String,
+        Numeric
+    }
+}
