@@ -46,6 +46,22 @@ namespace Microsoft.Office.Interop.Excel
             return range != null ? range.XLRange : Worksheet.Sheet.Range(((string)cell).Replace("$", ""));
         }
 
+        /// <summary>
+        /// Whole columns ("F:F") take the style as the columns' own, not cell by cell.
+        /// </summary>
+        private IXLStyle Style
+        {
+            get
+            {
+                IXLRangeAddress address = XLRange.RangeAddress;
+                if (address.FirstAddress.RowNumber == 1 && address.LastAddress.RowNumber == XLHelper.MaxRowNumber)
+                {
+                    return Worksheet.Sheet.Columns(address.FirstAddress.ColumnNumber, address.LastAddress.ColumnNumber).Style;
+                }
+                return XLRange.Style;
+            }
+        }
+
         private IXLCell FirstCell
         {
             get { return XLRange.FirstCell(); }
@@ -209,14 +225,14 @@ namespace Microsoft.Office.Interop.Excel
         {
             set
             {
-                XLRange.Style.Alignment.Horizontal = Convert.ToInt32(value) == (int)Constants.xlCenter
+                Style.Alignment.Horizontal = Convert.ToInt32(value) == (int)Constants.xlCenter
                     ? XLAlignmentHorizontalValues.Center : XLAlignmentHorizontalValues.General;
             }
         }
 
         public bool WrapText
         {
-            set { XLRange.Style.Alignment.WrapText = value; }
+            set { Style.Alignment.WrapText = value; }
         }
 
         /// <summary>

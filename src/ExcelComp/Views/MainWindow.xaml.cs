@@ -231,8 +231,8 @@ namespace ExcelComp.Views
                     Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate ()
                     {
                         // The progress value is the share of sheets already finished. With 4
-                        // sheets, s = 1 shows 0 and s = 4 shows 75. It reaches 100 only if set
-                        // elsewhere.
+                        // sheets, s = 1 shows 0 and s = 4 shows 75; the end of the compare sets
+                        // 100.
                         progressBar1.Value = (s - 1) * 100.0 / sheetCount;
                     });
 
@@ -515,15 +515,19 @@ namespace ExcelComp.Views
                     }
                 }
 
+                Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate ()
+                {
+                    progressBar1.Value = 100;
+                });
+
                 // リストビューの先頭の項目を選択する
                 if (lvwResults.Items.Count > 0)
                 {
                     Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate ()
                     {
+                        // SelectionChanged shows that result's sheet, or hides all for a sheet
+                        // that one book lacks.
                         lvwResults.SelectedIndex = 0;
-                        // Results are 1-based by sheet, and SelectSheet takes a 0-based grid
-                        // index.
-                        SelectSheet(ViewModel.CompareResults[0].SheetIndex - 1);
                     });
                 }
 
