@@ -94,12 +94,7 @@ namespace Syrevel
         {
             this.HeaderLabel.Width = this.Width;
 
-            LinearGradientBrush linGradBrush = new LinearGradientBrush();
-            linGradBrush.StartPoint = new Point(0.5, 0);
-            linGradBrush.EndPoint = new Point(0.5, 1);
-            linGradBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 249, 252, 253), 0.0));
-            linGradBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 211, 220, 233), 1.0));
-            this.HeaderBrush = linGradBrush;
+            this.HeaderBrush = SyrevelGridRow.CreateHeaderBrush();
 
             this.HeaderLabel.Background = this.HeaderBrush;
             this.HeaderLabel.VerticalContentAlignment = VerticalAlignment.Bottom;

@@ -114,11 +114,7 @@ namespace Syrevel
             this.Height = 30;
 
 
-            LinearGradientBrush linGradBrush = new LinearGradientBrush();
-            linGradBrush.StartPoint = new Point(0.5, 0);
-            linGradBrush.EndPoint = new Point(0.5, 1);
-            linGradBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 249, 252, 253), 0.0));
-            linGradBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 211, 220, 233), 1.0));
+            LinearGradientBrush linGradBrush = CreateHeaderBrush();
             this.HeaderBrush = linGradBrush;
 
             this.HeaderLabel.Background = linGradBrush;
@@ -130,6 +126,19 @@ namespace Syrevel
             this.HeaderLabel.BorderThickness = this.DefaultCellThickness;
             this.RootCanvas.Children.Add(this.HeaderLabel);
             this.HeaderLabel.Padding = new Thickness(1, 1, 1, 1);
+        }
+
+        /// <summary>
+        /// The default header brush, shared with SyrevelGridColumn.
+        /// </summary>
+        internal static LinearGradientBrush CreateHeaderBrush()
+        {
+            LinearGradientBrush linGradBrush = new LinearGradientBrush();
+            linGradBrush.StartPoint = new Point(0.5, 0);
+            linGradBrush.EndPoint = new Point(0.5, 1);
+            linGradBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 249, 252, 253), 0.0));
+            linGradBrush.GradientStops.Add(new GradientStop(Color.FromArgb(255, 211, 220, 233), 1.0));
+            return linGradBrush;
         }
     }
 }
