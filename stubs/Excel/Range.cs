@@ -242,21 +242,18 @@ namespace Microsoft.Office.Interop.Excel
         {
             set
             {
-                for (int c = Column; c <= XLRange.RangeAddress.LastAddress.ColumnNumber; c++)
-                {
-                    Worksheet.Sheet.Column(c).Width = value;
-                }
+                Worksheet.Sheet.Columns(Column, XLRange.RangeAddress.LastAddress.ColumnNumber).Width = value;
             }
         }
 
         public Interior Interior
         {
-            get { return new Interior(XLRange); }
+            get { return new Interior(Style); }
         }
 
         public Font Font
         {
-            get { return new Font(XLRange); }
+            get { return new Font(Style); }
         }
 
         public Borders Borders
@@ -275,11 +272,11 @@ namespace Microsoft.Office.Interop.Excel
 
     public class Interior
     {
-        private IXLRange _Range;
+        private IXLStyle _Style;
 
-        internal Interior(IXLRange range)
+        internal Interior(IXLStyle style)
         {
-            _Range = range;
+            _Style = style;
         }
 
         /// <summary>
@@ -287,22 +284,22 @@ namespace Microsoft.Office.Interop.Excel
         /// </summary>
         public int ColorIndex
         {
-            set { _Range.Style.Fill.BackgroundColor = XLColor.FromIndex(value); }
+            set { _Style.Fill.BackgroundColor = XLColor.FromIndex(value); }
         }
     }
 
     public class Font
     {
-        private IXLRange _Range;
+        private IXLStyle _Style;
 
-        internal Font(IXLRange range)
+        internal Font(IXLStyle style)
         {
-            _Range = range;
+            _Style = style;
         }
 
         public string Name
         {
-            set { _Range.Style.Font.FontName = value; }
+            set { _Style.Font.FontName = value; }
         }
     }
 
