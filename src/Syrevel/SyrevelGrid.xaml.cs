@@ -150,7 +150,7 @@ namespace Syrevel
                 this.SetValue(HeaderBrushProperty, value);
                 // The origin header follows HeaderBrush only while no OriginHeaderBrush of its own
                 // is set.
-                if (OriginHeaderBrush == null)
+                if (this.GetValue(OriginHeaderBrushProperty) == null)
                 {
                     OriginHeaderLabel.Background = value;
                 }
@@ -355,7 +355,7 @@ namespace Syrevel
             Grid.SetColumnSpan(HorizontalBorder, 255);
             Canvas.SetZIndex(HorizontalBorder, 1500);
             HorizontalBorder.VerticalAlignment = VerticalAlignment.Top;
-            HorizontalBorder.Fill = Brushes.Black;
+            HorizontalBorderBrush = Brushes.Black;
             HorizontalBorder.IsHitTestVisible = false;
             RootGrid.Children.Add(HorizontalBorder);
 
@@ -366,7 +366,7 @@ namespace Syrevel
             Grid.SetRowSpan(VerticalBorder, 255);
             Canvas.SetZIndex(VerticalBorder, 1500);
             VerticalBorder.HorizontalAlignment = HorizontalAlignment.Left;
-            VerticalBorder.Fill = Brushes.Black;
+            VerticalBorderBrush = Brushes.Black;
             VerticalBorder.IsHitTestVisible = false;
             RootGrid.Children.Add(VerticalBorder);
 
@@ -569,9 +569,9 @@ namespace Syrevel
                 }
                 else
                 {
-                    // When the found frame is hidden, the next window in the order is moved
-                    // instead.
-                    hWnd = Win32.GetWindow(hWnd1, Win32.GetWindowOperations.Next);
+                    // When the found frame is hidden, the next frame of the same class in the order
+                    // is moved instead.
+                    hWnd = Win32.FindWindowEx(IntPtr.Zero, hWnd1, "CiceroUIWndFrame", "CiceroUIWndFrame");
                     if (hWnd == IntPtr.Zero)
                     {
                         return;
@@ -698,8 +698,8 @@ namespace Syrevel
                 cboItems.SelectedIndex = (int)cell.Value;
                 cboItems.Width = cell.Width;
                 cboItems.Height = cell.Height;
-                Canvas.SetLeft(cboItems, GetColumnLeft(cell.ColumnIndex));
-                Canvas.SetTop(cboItems, GetRowTop(cell.RowIndex));
+                Grid.SetRow(cboItems, cell.RowIndex);
+                Grid.SetColumn(cboItems, cell.ColumnIndex);
                 Canvas.SetZIndex(cboItems, 10000);
                 cboItems.Visibility = Visibility.Visible;
             }
@@ -783,7 +783,7 @@ namespace Syrevel
 
             InitRowHeader(row);
 
-            CellGrid.RowDefinitions.Insert(nRowIndex, new RowDefinition() { Height = new GridLength(30) });
+            CellGrid.RowDefinitions.Insert(nRowIndex, new RowDefinition() { Height = new GridLength(DefaultCellHeight) });
 
             for (int col = 0; col < Columns.Count; col++)
             {
@@ -847,10 +847,11 @@ namespace Syrevel
 
             // When the current row lay below the removed one it moves up by one to keep pointing
             // at the same row. Example: current row 5, row 2 removed, selection goes back to row
-            // 4.
-            if (nOrigRow > nRowIndex)
+            // 4. When the removed row was the current last row, the row above it becomes current,
+            // or none when no row is left.
+            if (nOrigRow > nRowIndex || nOrigRow == Rows.Count)
             {
-                if (nOrigRow > 0)
+                if (nOrigRow > 0 || Rows.Count == 0)
                 {
                     nOrigRow--;
                 }
@@ -901,6 +902,14 @@ namespace Syrevel
             col.HeaderLabel.Height = OriginHeaderHeight;
             Grid.SetColumn(col.RootCanvas, col.Index);
             col.HeaderLabel.Background = col.HeaderBrush;
+
+            // UserControl_Loaded calls this again for columns added before loading; the sort
+            // handler is attached only on the first call.
+            if (col.IsAdded)
+            {
+                return;
+            }
+
             col.RootCanvas.MouseDown += (sender2, e2) =>
             {
                 if (CanUserSort)
@@ -976,6 +985,13 @@ namespace Syrevel
                 Rows[nRow].Cells.Add(cell);
             }
 
+            // Columns added before loading get their definitions in UserControl_Loaded.
+            if (IsLoaded)
+            {
+                ColumnHeaderGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(DefaultCellWidth) });
+                CellGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(DefaultCellWidth) });
+            }
+
             column.Width = DefaultCellWidth;
             column.Index = nColumnIndex;
 
@@ -1029,6 +1045,13 @@ namespace Syrevel
                 Rows[nRow].Cells.Insert(nColumnIndex, cell);
             }
 
+            // Columns inserted before loading get their definitions in UserControl_Loaded.
+            if (IsLoaded)
+            {
+                ColumnHeaderGrid.ColumnDefinitions.Insert(nColumnIndex, new ColumnDefinition() { Width = new GridLength(DefaultCellWidth) });
+                CellGrid.ColumnDefinitions.Insert(nColumnIndex, new ColumnDefinition() { Width = new GridLength(DefaultCellWidth) });
+            }
+
             column.Width = DefaultCellWidth;
             column.Index = nColumnIndex;
             column.Header = "列";
@@ -1050,29 +1073,37 @@ namespace Syrevel
         }
 
         /// <summary>
-        /// Columns after the removed one take new indexes and margins from the current widths; each
-        /// row drops the cell at the removed position.
+        /// Columns after the removed one take new indexes and move one grid column left; each row
+        /// hides and drops the cell at the removed position, as Rows_Removed does with a row.
         /// </summary>
         private void Columns_Removed(object sender, EventArgs e)
         {
             var x = e as RemovedEventArgs<SyrevelGridColumn>;
             int nColumnIndex = x.ItemIndex;
 
+            x.Item.HeaderLabel.Visibility = Visibility.Collapsed;
+            if (IsLoaded)
+            {
+                ColumnHeaderGrid.ColumnDefinitions.RemoveAt(nColumnIndex);
+                CellGrid.ColumnDefinitions.RemoveAt(nColumnIndex);
+            }
+
             for (int col = nColumnIndex; col < Columns.Count; col++)
             {
                 Columns[col].Index = col;
-                Columns[col].HeaderLabel.Margin = new Thickness(GetColumnLeft(col), 0, 0, 0);
+                Grid.SetColumn(Columns[col].RootCanvas, col);
             }
 
             for (int row = 0; row < Rows.Count; row++)
             {
+                Rows[row].Cells[nColumnIndex].Visibility = Visibility.Collapsed;
                 Rows[row].Cells.RemoveAt(nColumnIndex);
                 for (int col = nColumnIndex; col < Columns.Count; col++)
                 {
                     SyrevelGridCell cell = GetCell(row, col);
                     cell.RowIndex = row;
                     cell.ColumnIndex = col;
-                    cell.Margin = new Thickness(GetColumnLeft(col), GetRowTop(row), 0, 0);
+                    Grid.SetColumn(cell, col);
                 }
             }
 
@@ -1278,7 +1309,7 @@ namespace Syrevel
         }
 
         /// <summary>
-        /// Does nothing until the control has loaded, since column definitions are only created in
+        /// Does nothing until the control has loaded, since column definitions are first created in
         /// UserControl_Loaded.
         /// </summary>
         public void UpdateCellWidth(int nColumnIndex)

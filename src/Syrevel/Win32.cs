@@ -8,11 +8,6 @@ namespace Syrevel
     /// </summary>
     public static class Win32
     {
-        public enum GetWindowOperations : uint
-        {
-            Next = 2
-        }
-
         [Flags]
         public enum SetWindowPosOperations : uint
         {
@@ -28,8 +23,8 @@ namespace Syrevel
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool IsWindowVisible(IntPtr hWnd);
 
-        [DllImport("user32.dll")]
-        public static extern IntPtr GetWindow(IntPtr hWnd, GetWindowOperations uCmd);
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        public static extern IntPtr FindWindowEx(IntPtr hWndParent, IntPtr hWndChildAfter, string lpszClass, string lpszWindow);
 
         [DllImport("user32.dll")]
         [return: MarshalAs(UnmanagedType.Bool)]

@@ -790,12 +790,21 @@ namespace ExcelComp.Views
                 return;
             }
 
-            if (!path1.EndsWith(".xls") && !path1.EndsWith(".xlsx"))
+            // 参照ダイアログが示す拡張子を、大文字・小文字を区別せずに両方のファイルで確認する
+            string[] extensions = { ".xls", ".xlsx", ".xlsm" };
+
+            if (!extensions.Contains(Path.GetExtension(path1).ToLowerInvariant()) || !extensions.Contains(Path.GetExtension(path2).ToLowerInvariant()))
             {
                 MessageBox.Show("Excel 形式のファイルを指定してください。",
                     App.Name, MessageBoxButton.OK, MessageBoxImage.Warning);
 
                 return;
+            }
+
+            // ブックが変更された場合、以前のシート選択は使わずにすべてのシートを比較する
+            if (ViewModel.IsBookModified)
+            {
+                _SheetSelections.Clear();
             }
 
             // ステータスバーにメッセージを表示する
