@@ -805,7 +805,7 @@ namespace Syrevel
 
             row.Height = DefaultCellHeight;
             UpdateCellIndex(nRowIndex, 0);
-            UpdateBackgournd();
+            UpdateBackground();
 
             if (IsAutoRowHeader)
             {
@@ -858,7 +858,7 @@ namespace Syrevel
             }
             // Rows from the removed index down move up by one.
             UpdateCellIndex(nRowIndex, 0);
-            UpdateBackgournd();
+            UpdateBackground();
 
             if (IsAutoRowHeader)
             {
@@ -1107,7 +1107,7 @@ namespace Syrevel
                 }
             }
 
-            UpdateBackgournd();
+            UpdateBackground();
         }
 
         public double GetColumnLeft(int nColumn)
@@ -1290,7 +1290,7 @@ namespace Syrevel
             // Sorting reorders rows in the collection only; the full reindex moves every header
             // and cell to the grid row of its new position.
             UpdateCellIndex(0, 0);
-            UpdateBackgournd();
+            UpdateBackground();
             if (IsAutoRowHeader)
             {
                 UpdateAutoRowHeader(0);
@@ -1392,7 +1392,7 @@ namespace Syrevel
             }
         }
 
-        public void UpdateBackgournd()
+        public void UpdateBackground()
         {
         }
 
