@@ -642,16 +642,16 @@ namespace Syrevel
 
             double fMaxTextLength = 0.0;
 
-            string sColumnHeaderText = Columns[nColumnIndex].Header;
+            string sText = Columns[nColumnIndex].Header;
 
             for (int nRow = 0; nRow <= Rows.Count; nRow++)
             {
-                if (sColumnHeaderText == null)
+                if (sText == null)
                 {
-                    sColumnHeaderText = "";
+                    sText = "";
                 }
                 FormattedText text = new FormattedText(
-            sColumnHeaderText,
+            sText,
             System.Globalization.CultureInfo.GetCultureInfo("ja-JP"),
             FlowDirection.LeftToRight,
              new Typeface("メイリオ"),
@@ -667,7 +667,7 @@ namespace Syrevel
 
                 if (nRow < Rows.Count)
                 {
-                    sColumnHeaderText = GetCell(nRow, nColumnIndex).Text;
+                    sText = GetCell(nRow, nColumnIndex).Text;
                 }
             }
 
@@ -759,9 +759,9 @@ namespace Syrevel
 
             // The header and cell grids are sized to the total row height so the scroll viewers
             // get the full scrollable extent.
-            double nRowHeight = GetRowTop(Rows.Count - 1) + Rows[Rows.Count - 1].Height;
-            RowHeaderGrid.Height = nRowHeight;
-            CellGrid.Height = nRowHeight;
+            double fTotalHeight = GetRowTop(Rows.Count - 1) + Rows[Rows.Count - 1].Height;
+            RowHeaderGrid.Height = fTotalHeight;
+            CellGrid.Height = fTotalHeight;
 
             if (Rows.Count == 1 && Columns.Count > 0)
             {
@@ -775,9 +775,9 @@ namespace Syrevel
         /// </summary>
         private void Rows_Inserted(object sender, EventArgs e)
         {
-            var x = e as InsertedEventArgs;
+            var args = e as InsertedEventArgs;
             SyrevelGridRow row = (SyrevelGridRow)sender;
-            int nRowIndex = x.ItemIndex;
+            int nRowIndex = args.ItemIndex;
             row.SyrevelGrid = this;
             row.Index = nRowIndex;
 
@@ -820,9 +820,9 @@ namespace Syrevel
 
         private void Rows_Removed(object sender, EventArgs e)
         {
-            var x = e as RemovedEventArgs<SyrevelGridRow>;
+            var args = e as RemovedEventArgs<SyrevelGridRow>;
 
-            int nRowIndex = x.ItemIndex;
+            int nRowIndex = args.ItemIndex;
 
             // The selection is cleared before the row definition and cells go away, so CurrentCell
             // cannot index into a row that no longer exists while the layout is rebuilt.
@@ -837,7 +837,7 @@ namespace Syrevel
             // Rows.Count after a removal.
             CellGrid.RowDefinitions.Remove(CellGrid.RowDefinitions[nRowIndex]);
 
-            SyrevelGridRow row = x.Item;
+            SyrevelGridRow row = args.Item;
             row.HeaderLabel.Visibility = Visibility.Collapsed;
             //必ず、削除した行を非表示にしてから行を削除すること
             foreach (SyrevelGridCell cell in row.Cells)
@@ -1020,9 +1020,9 @@ namespace Syrevel
         /// </summary>
         private void Columns_Inserted(object sender, EventArgs e)
         {
-            var x = e as InsertedEventArgs;
+            var args = e as InsertedEventArgs;
             SyrevelGridColumn column = (SyrevelGridColumn)sender;
-            int nColumnIndex = x.ItemIndex;
+            int nColumnIndex = args.ItemIndex;
             column.SyrevelGrid = this;
 
             for (int nRow = 0; nRow < Rows.Count; nRow++)
@@ -1078,10 +1078,10 @@ namespace Syrevel
         /// </summary>
         private void Columns_Removed(object sender, EventArgs e)
         {
-            var x = e as RemovedEventArgs<SyrevelGridColumn>;
-            int nColumnIndex = x.ItemIndex;
+            var args = e as RemovedEventArgs<SyrevelGridColumn>;
+            int nColumnIndex = args.ItemIndex;
 
-            x.Item.HeaderLabel.Visibility = Visibility.Collapsed;
+            args.Item.HeaderLabel.Visibility = Visibility.Collapsed;
             if (IsLoaded)
             {
                 ColumnHeaderGrid.ColumnDefinitions.RemoveAt(nColumnIndex);
@@ -1113,9 +1113,9 @@ namespace Syrevel
         public double GetColumnLeft(int nColumn)
         {
             double fLeft = 0;
-            for (int col2 = 0; col2 < nColumn; col2++)
+            for (int col = 0; col < nColumn; col++)
             {
-                fLeft += Columns[col2].Width;
+                fLeft += Columns[col].Width;
             }
             return fLeft;
         }
@@ -1127,9 +1127,9 @@ namespace Syrevel
         public double GetRowTop(int nRow)
         {
             double fHeight = 0;
-            for (int row2 = 0; row2 < nRow; row2++)
+            for (int row = 0; row < nRow; row++)
             {
-                fHeight += Rows[row2].Height;
+                fHeight += Rows[row].Height;
             }
             return fHeight;
         }
