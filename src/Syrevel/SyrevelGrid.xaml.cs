@@ -616,7 +616,7 @@ namespace Syrevel
                 RowHeaderGrid.Children.Add(row.RootCanvas);
                 row.IsAdded = true;
             }
-            row.HeaderLabel.Width = (double)OriginHeaderWidth;
+            row.HeaderLabel.Width = OriginHeaderWidth;
             row.HeaderLabel.Height = row.Height;
             row.HeaderLabel.HorizontalContentAlignment = HorizontalAlignment.Center;
             row.HeaderLabel.BorderBrush = BorderBrush;
@@ -1147,10 +1147,10 @@ namespace Syrevel
 
             if (CurrentCell != null)
             {
-                SyrevelGridRow currentRow = Rows[CurrentRowIndex] as SyrevelGridRow;
+                SyrevelGridRow currentRow = Rows[CurrentRowIndex];
                 currentRow.HeaderLabel.Background = currentRow.HeaderBrush;
 
-                SyrevelGridColumn currentColumn = Columns[CurrentColumnIndex] as SyrevelGridColumn;
+                SyrevelGridColumn currentColumn = Columns[CurrentColumnIndex];
                 currentColumn.HeaderLabel.Background = currentColumn.HeaderBrush;
             }
             CurrentRowIndex = -1;
@@ -1198,8 +1198,8 @@ namespace Syrevel
             CurrentCell.UpdateLayout();
             Canvas.SetZIndex(CurrentCell, 9999);
 
-            Rows[CurrentRowIndex].HeaderLabel.Background = CurrentHeaderBrush as Brush;
-            Columns[CurrentColumnIndex].HeaderLabel.Background = CurrentHeaderBrush as Brush;
+            Rows[CurrentRowIndex].HeaderLabel.Background = CurrentHeaderBrush;
+            Columns[CurrentColumnIndex].HeaderLabel.Background = CurrentHeaderBrush;
 
 
             CurrentCellLabel.Visibility = System.Windows.Visibility.Visible;
@@ -1520,8 +1520,7 @@ namespace Syrevel
                         {
                             if (CurrentColumn.IsReadOnly == false)
                             {
-                                String clipBoardStr = Clipboard.GetText();
-                                CurrentCell.Text = clipBoardStr;
+                                CurrentCell.Text = Clipboard.GetText();
                             }
                         }
                         e.Handled = true;
