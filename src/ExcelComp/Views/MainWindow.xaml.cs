@@ -216,7 +216,7 @@ namespace ExcelComp.Views
                 int sheetCount = Math.Max(book1.Worksheets.Count, book2.Worksheets.Count);
 
                 // 結果の番号をカウントする変数
-                int j = 1;
+                int resultNumber = 1;
 
                 // セルのテキスト
                 string cellText1 = null, cellText2 = null;
@@ -241,7 +241,7 @@ namespace ExcelComp.Views
                     {
                         CompareResult result = new CompareResult
                         {
-                            Number = j++,
+                            Number = resultNumber++,
                             Type = CompareType.Value,
                             SheetIndex = s,
                             SheetName1 = "シートが存在しません",
@@ -267,7 +267,7 @@ namespace ExcelComp.Views
                     {
                         CompareResult result = new CompareResult
                         {
-                            Number = j++,
+                            Number = resultNumber++,
                             Type = CompareType.Value,
                             SheetIndex = s,
                             SheetName1 = book1.Worksheets[s].Name,
@@ -420,7 +420,7 @@ namespace ExcelComp.Views
                                 {
                                     CompareResult result = new CompareResult
                                     {
-                                        Number = j++,
+                                        Number = resultNumber++,
                                         Type = CompareType.Value,
                                         SheetIndex = s,
                                         SheetName1 = sheet1.Name,
@@ -455,7 +455,7 @@ namespace ExcelComp.Views
                                         {
                                             CompareResult result = new CompareResult
                                             {
-                                                Number = j++,
+                                                Number = resultNumber++,
                                                 Type = CompareType.Formula,
                                                 SheetIndex = s,
                                                 SheetName1 = sheet1.Name,
@@ -490,7 +490,7 @@ namespace ExcelComp.Views
                                     {
                                         CompareResult result = new CompareResult
                                         {
-                                            Number = j++,
+                                            Number = resultNumber++,
                                             Type = CompareType.Format,
                                             SheetIndex = s,
                                             SheetName1 = sheet1.Name,
@@ -534,12 +534,8 @@ namespace ExcelComp.Views
                 // ストップウォッチ計測を終了する
                 stopwatch.Stop();
 
-                string message;
-
-                message = string.Format("コンペアが完了しました。{0} 件の差分が見つかりました。({1:F3}秒)",
+                ViewModel.Message = string.Format("コンペアが完了しました。{0} 件の差分が見つかりました。({1:F3}秒)",
                     ViewModel.CompareResults.Count, stopwatch.Elapsed.TotalSeconds);
-
-                ViewModel.Message = message;
                 ViewModel.IsCompareCompleted = true;
             }
             catch (System.Threading.ThreadAbortException)
@@ -626,9 +622,9 @@ namespace ExcelComp.Views
             }
 
             // 3 文字目
-            int j = col % 26;
+            int digit3 = col % 26;
 
-            ch = Convert.ToChar(65 + j);
+            ch = Convert.ToChar(65 + digit3);
 
             string column3 = Convert.ToString(ch);
 
@@ -1157,7 +1153,7 @@ namespace ExcelComp.Views
                     sheet.Cells[1, 8].Value = "ブック2の値";
 
                     // ヘッダの行を水色にする
-                    Excel.Range header = sheet.Range[sheet.Cells[1, 1], sheet.Cells[1, 8]] as Excel.Range;
+                    Excel.Range header = sheet.Range[sheet.Cells[1, 1], sheet.Cells[1, 8]];
 
                     ExcelHelper.SetHorizontalAlignment(header, HorizontalAlignment.Center);
                     ExcelHelper.SetHorizontalAlignment(sheet.Range["F:F"], HorizontalAlignment.Center);
@@ -1171,14 +1167,14 @@ namespace ExcelComp.Views
                     header.Interior.ColorIndex = 35;
 
                     // 全体に罫線を引く
-                    Excel.Range hoge = sheet.Range[sheet.Cells[1, 1], sheet.Cells[1 + ViewModel.CompareResults.Count, 8]] as Excel.Range;
+                    Excel.Range table = sheet.Range[sheet.Cells[1, 1], sheet.Cells[1 + ViewModel.CompareResults.Count, 8]];
 
-                    ExcelHelper.SetEdgeBoldLine(hoge);
-                    ExcelHelper.SetInsideContinuousLine(hoge);
+                    ExcelHelper.SetEdgeBoldLine(table);
+                    ExcelHelper.SetInsideContinuousLine(table);
                     ExcelHelper.SetBottomDoubleLine(header);
 
                     // フォントを設定する
-                    hoge.Font.Name = "ＭＳ ゴシック";
+                    table.Font.Name = "ＭＳ ゴシック";
 
                     // 値を書き込む
                     for (int i = 0; i < ViewModel.CompareResults.Count; i++)
