@@ -114,10 +114,9 @@ namespace Syrevel
             this.Height = 30;
 
 
-            LinearGradientBrush linGradBrush = CreateHeaderBrush();
-            this.HeaderBrush = linGradBrush;
+            this.HeaderBrush = CreateHeaderBrush();
 
-            this.HeaderLabel.Background = linGradBrush;
+            this.HeaderLabel.Background = this.HeaderBrush;
             this.HeaderLabel.HorizontalContentAlignment = HorizontalAlignment.Right;
             this.HeaderLabel.VerticalContentAlignment = VerticalAlignment.Bottom;
             // The label keeps this brush; later HeaderBrush assignments do not repaint it.
