@@ -404,11 +404,11 @@ namespace ExcelComp.Views
                                 {
                                     progressMethod = delegate ()
                                     {
-                                        SyrevelGridCell cell1 = syrevelGrid1.GetCell(r - 1, c - 1);
-                                        cell1.Content = cellText1;
+                                        SyrevelGridCell cell = syrevelGrid1.GetCell(r - 1, c - 1);
+                                        cell.Content = cellText1;
 
-                                        cell1 = syrevelGrid2.GetCell(r - 1, c - 1);
-                                        cell1.Content = cellText2;
+                                        cell = syrevelGrid2.GetCell(r - 1, c - 1);
+                                        cell.Content = cellText2;
                                     };
                                 }
 
